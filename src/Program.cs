@@ -7,6 +7,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace Micron_mSATA_Win7orWin8
 {
@@ -15,11 +16,15 @@ namespace Micron_mSATA_Win7orWin8
         static string ProcessArguments( string[] args) 
 	    { 
 		    // Each argument is appended with one trailing space, so {"/a", "/b"} yields "/a /b "
-		    // and an empty args array yields an empty string.
+		    // and an empty args array yields an empty string. An empty argument, or one with a space,
+		    // tab or quote, is quoted and escaped so that the tool receives it whole.
 		    string arguments = ""; 
 		    foreach( string s in args) 
 		    { 
-			    arguments += s + " "; 
+			    string a = s;
+			    if (a.Length == 0 || a.IndexOfAny(new[] { ' ', '\t', '"' }) >= 0)
+				    a = "\"" + Regex.Replace(Regex.Replace(a, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
+			    arguments += a + " "; 
 		    } 
 		    return arguments; 
 	    }

@@ -44,12 +44,12 @@ namespace Starter.Tests
             string received = Path.Combine(Environment.CurrentDirectory, "update-tool-args.txt");
             File.Delete(received);
 
-            Call("RunUpdate", tool, Call("ProcessArguments", (object)new[] { "/f", "image.bin" }));
+            Call("RunUpdate", tool, Call("ProcessArguments", (object)new[] { "/f", "image.bin", @"C:\My Files\", @"say ""hi""" }));
 
             var clock = Stopwatch.StartNew();
             while (!File.Exists(received) && clock.Elapsed < TimeSpan.FromSeconds(20))
                 Thread.Sleep(50);
-            Assert.Equal(new[] { "/f", "image.bin" }, File.ReadAllLines(received));
+            Assert.Equal(new[] { "/f", "image.bin", @"C:\My Files\", @"say ""hi""" }, File.ReadAllLines(received));
         }
 
         [Fact]
