@@ -42,14 +42,15 @@ namespace Starter.Tests
         {
             string tool = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/update-tool"));
             string received = Path.Combine(Environment.CurrentDirectory, "update-tool-args.txt");
+            string[] args = new[] { "/f", "image.bin", @"C:\My Files\", @"say ""hi""" };
             File.Delete(received);
 
-            Call("RunUpdate", tool, Call("ProcessArguments", (object)new[] { "/f", "image.bin", @"C:\My Files\", @"say ""hi""" }));
+            Call("RunUpdate", tool, Call("ProcessArguments", (object)args));
 
             var clock = Stopwatch.StartNew();
             while (!File.Exists(received) && clock.Elapsed < TimeSpan.FromSeconds(20))
                 Thread.Sleep(50);
-            Assert.Equal(new[] { "/f", "image.bin", @"C:\My Files\", @"say ""hi""" }, File.ReadAllLines(received));
+            Assert.Equal(args, File.ReadAllLines(received));
         }
 
         [Fact]
